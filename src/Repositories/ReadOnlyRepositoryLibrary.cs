@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using static Sellerix.Storage.DAL.Repository.NpgsqlEF.DBHelpers.NpgsqlEFContext;
+using static Sellerix.Storage.DAL.Repository.NpgsqlEF.DBHelpers.StorageNpgsqlEFContext;
 
 namespace Sellerix.Storage.DAL.Repository.NpgsqlEF.Repositories
 {

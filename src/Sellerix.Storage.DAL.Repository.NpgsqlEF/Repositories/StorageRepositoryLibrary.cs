@@ -7,15 +7,15 @@ using System.Reflection;
 
 namespace Sellerix.Storage.DAL.Repository.NpgsqlEF.Repositories;
 
-public class StorageRepositoryLibrary : RepositoryLibrary<NpgsqlEFContext, IBaseDbContext, IStorageRepository>, IStorageRepositoryLibrary
+public class StorageRepositoryLibrary : RepositoryLibrary<StorageNpgsqlEFContext, IBaseDbContext, IStorageRepository>, IStorageRepositoryLibrary
 {
     public StorageRepositoryLibrary() : base() { }
-    public StorageRepositoryLibrary(NpgsqlEFContext context) : base(context) { }
+    public StorageRepositoryLibrary(StorageNpgsqlEFContext context) : base(context) { }
     protected override Type[] GetTypes<TRepository>() => Assembly.GetAssembly(typeof(StorageRepositoryLibrary)).GetTypes();
 }
 
-public class StorageReadOnlyRepositoryLibrary : RepositoryLibrary<NpgsqlEFContext, IReadOnlyBaseDbContext, IStorageRepository>, IStorageReadOnlyRepositoryLibrary
+public class StorageReadOnlyRepositoryLibrary : RepositoryLibrary<StorageNpgsqlEFContext, IReadOnlyBaseDbContext, IStorageRepository>, IStorageReadOnlyRepositoryLibrary
 {
-    public StorageReadOnlyRepositoryLibrary() : base(NpgsqlEFContext.CreateReadOnly()) { }
+    public StorageReadOnlyRepositoryLibrary() : base(StorageNpgsqlEFContext.CreateReadOnly()) { }
     protected override Type[] GetTypes<TRepository>() => Assembly.GetAssembly(typeof(StorageRepositoryLibrary)).GetTypes();
 }

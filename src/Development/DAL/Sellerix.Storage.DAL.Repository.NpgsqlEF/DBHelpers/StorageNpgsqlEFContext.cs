@@ -23,7 +23,7 @@ public interface IStorageNpgsqlEFContext : IEFDbContext
 public class StorageNpgsqlEFContext : BaseEntityContext, IStorageNpgsqlEFContext, IStorageUnitOfWork
 {
     public StorageNpgsqlEFContext(DbContextOptions<StorageNpgsqlEFContext> options,
-        ILogger<StorageNpgsqlEFContext> logger) : base (options, logger)
+        ILogger<StorageNpgsqlEFContext>? logger = null) : base (options, logger)
     {
     }
 
@@ -141,6 +141,14 @@ public class StorageNpgsqlEFContext : BaseEntityContext, IStorageNpgsqlEFContext
 
             entity.HasIndex(e => e.BranchId, "ApplicationUserBranchRoles_IX_BranchId");
         });
+    }
+
+    /// <summary>A context on the configured database whose queries track nothing.</summary>
+    public static StorageNpgsqlEFContext CreateReadOnly()
+    {
+        StorageNpgsqlEFContext context = new StorageNpgsqlEFContextDesignFactory().CreateDbContext(Array.Empty<string>());
+        context.ChangeTracker.QueryTrackingBehavior = QueryTrackingBehavior.NoTracking;
+        return context;
     }
 
     protected override object[] CreateParameters(Dictionary<string, object> dictionary) =>
