@@ -35,13 +35,16 @@ public abstract class StorageTest : IDisposable
 
     protected T Repository<T>() where T : IStorageRepository => Library.GetRepository<T>();
 
-    /// <summary>A repository on a new context, to read what was saved.</summary>
-    protected T Fresh<T>() where T : IStorageRepository
+    /// <summary>A library on a new context, as another caller opens it.</summary>
+    protected StorageRepositoryLibrary NewLibrary()
     {
         var library = new StorageRepositoryLibrary(NewContext());
         opened.Add(library);
-        return library.GetRepository<T>();
+        return library;
     }
+
+    /// <summary>A repository on a new context, to read what was saved.</summary>
+    protected T Fresh<T>() where T : IStorageRepository => NewLibrary().GetRepository<T>();
 
     private readonly List<IDisposable> opened = new();
 
