@@ -27,7 +27,7 @@ public class BranchTests : StorageTest
     }
 
     [Fact]
-    public void CreateWritesEveryFieldAndTheParent()
+    public async Task CreateAndCreateOrUpdateAsyncWriteEveryFieldAndTheParent()
     {
         IBranchRepository branches = Repository<IBranchRepository>();
         Branch main = branches.CreateOrUpdate(0, "main", null, true);
@@ -37,6 +37,17 @@ public class BranchTests : StorageTest
 
         Branch read = Fresh<IBranchRepository>().Query(id: child.Id).Single();
         Assert.Equal((main.Id, "child", false, 10, 20, "3", "t", (BranchType)2, 30, user),
+            (read.ParentId, read.Name, read.IsActive, read.Created, read.Updated, read.ColorIndex, read.Tags, read.BranchType, read.DeletedAt, read.DeletedBy));
+
+        StorageRepositoryLibrary other = NewLibrary();
+        IBranchRepository otherBranches = other.GetRepository<IBranchRepository>();
+        Branch parent = otherBranches.CreateOrUpdate(0, "parent", null, true);
+        Guid deleter = Guid.NewGuid();
+        await otherBranches.CreateOrUpdateAsync(child.Id, null, "moved", true, 11, 21, "4", "u", (BranchType)1, 31, deleter, parentBranch: parent);
+        other.SaveChanges();
+
+        read = Fresh<IBranchRepository>().Query(id: child.Id).Single();
+        Assert.Equal((parent.Id, "moved", true, 11, 21, "4", "u", (BranchType)1, 31, deleter),
             (read.ParentId, read.Name, read.IsActive, read.Created, read.Updated, read.ColorIndex, read.Tags, read.BranchType, read.DeletedAt, read.DeletedBy));
     }
 
