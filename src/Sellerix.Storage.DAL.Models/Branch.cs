@@ -9,20 +9,8 @@ public class Branch
     public Branch(int? parentId, string? name, bool isActive, int created, int updated, string? colorIndex, string? tags,
         BranchType branchType, int? deletedAt, Guid? deletedBy, Branch? parentBranch = null,
         ICollection<VersionBranchReference>? versionBranchReferences = null)
-    {
-        ParentId = parentId;
-        Name = name;
-        IsActive = isActive;
-        Created = created;
-        Updated = updated;
-        ColorIndex = colorIndex;
-        Tags = tags;
-        BranchType = branchType;
-        DeletedAt = deletedAt;
-        DeletedBy = deletedBy;
-        ParentBranch = parentBranch;
-        VersionBranchReferences = versionBranchReferences ?? new List<VersionBranchReference>();
-    }
+        => Update(parentId, name, isActive, created, updated, colorIndex, tags, branchType, deletedAt, deletedBy, parentBranch,
+            versionBranchReferences);
 
     public int Id { get; set; }
     public int? ParentId { get; set; }

@@ -8,14 +8,7 @@ public class StorageVersionManager
 
     public StorageVersionManager(Guid userId, int created, string? reason, ICollection<StoragePair>? storagePairs,
         ICollection<VersionBranchReference>? versionBranchReferences, ICollection<Branch>? storageBranches)
-    {
-        UserId = userId;
-        Created = created;
-        Reason = reason;
-        StoragePairs = storagePairs ?? new List<StoragePair>();
-        VersionBranchReferences = versionBranchReferences ?? new List<VersionBranchReference>();
-        Branches = storageBranches ?? new List<Branch>();
-    }
+        => Update(userId, created, reason, storagePairs, versionBranchReferences, storageBranches);
 
     public int Id { get; set; }
     public Guid UserId { get; set; }
