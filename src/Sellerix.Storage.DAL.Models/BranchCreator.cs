@@ -8,10 +8,8 @@ public class BranchCreator
         CreatorId = creatorId;
     }
 
-    public BranchCreator(int branchId, Guid creatorId, int created, Branch? branch)
+    public BranchCreator(int branchId, Guid creatorId, int created, Branch? branch) : this(branchId, creatorId)
     {
-        BranchId = branchId;
-        CreatorId = creatorId;
         Created = created;
         Branch = branch;
     }

@@ -7,9 +7,8 @@ public class GameUserBranch
         UserId = userId;
     }
 
-    public GameUserBranch(long userId, int branchId, int created, Branch? branch)
+    public GameUserBranch(long userId, int branchId, int created, Branch? branch) : this(userId)
     {
-        UserId = userId;
         BranchId = branchId;
         Created = created;
         Branch = branch;

@@ -10,9 +10,8 @@ public class VersionBranchReference
     }
 
     public VersionBranchReference(int version, int branchId, StorageVersionManager? storageVersionManagers, Branch? branch)
+        : this(version, branchId)
     {
-        Version = version;
-        BranchId = branchId;
         StorageVersionManagers = storageVersionManagers;
         Branch = branch;
     }
